@@ -8,7 +8,7 @@ namespace AlvaLin
     [Serializable]
     public class FormatType
     {
-        private int m_format;
+        public int m_format;
 
         public const int FLV = 1;//"Macromedia FLV";
         public const int MP4 = 2;//"MPEG-4";
@@ -16,6 +16,7 @@ namespace AlvaLin
         public const int AAC = 4;//"AAC";
         public const int MPG = 5;//"MPEG"; 
         public const int WEBM = 6; //"WEBM";
+        public const int FT_DASH = 7;
 
         public static implicit operator FormatType(int type)
         {

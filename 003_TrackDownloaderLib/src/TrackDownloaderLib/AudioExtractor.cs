@@ -24,7 +24,7 @@ namespace TrackDownloaderLib
                 // extra data the raw chunks lack.
                 string header = DownloadHeader(url);
 
-                FMMediaSourceLib.MediaSourceFile msAudio = (FMMediaSourceLib.MediaSourceFile)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6F4CD50A-D00D-4816-A908-652393DD3076")));
+                PrineLinSourceLib.MediaSourceFile msAudio = (PrineLinSourceLib.MediaSourceFile)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6F4CD50A-D00D-4816-A908-652393DD3076")));
 
                 if (msAudio.Open(header) != 0)
                 {
@@ -129,7 +129,7 @@ namespace TrackDownloaderLib
         /// Copies the chosen track into outfile without re-encoding it, through the converter.
         /// mSource is opened here and never closed here.
         /// </summary>
-        public static uint ExtractAudioTrack(string infile, string outfile, AlvaLin.TrackDownloadInfo trackInfo, AlvaLin.CodecID codecID, FMMediaSourceLib.MediaSourceFile mSource)
+        public static uint ExtractAudioTrack(string infile, string outfile, AlvaLin.TrackDownloadInfo trackInfo, AlvaLin.CodecID codecID, PrineLinSourceLib.MediaSourceFile mSource)
         {
             uint result = 0;
             
@@ -230,7 +230,7 @@ namespace TrackDownloaderLib
             }
             else
             {
-                FMMediaSourceLib.MediaSourceFile msAudio = (FMMediaSourceLib.MediaSourceFile)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6F4CD50A-D00D-4816-A908-652393DD3076")));
+                PrineLinSourceLib.MediaSourceFile msAudio = (PrineLinSourceLib.MediaSourceFile)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6F4CD50A-D00D-4816-A908-652393DD3076")));
                 result = ExtractAudioTrack(infile, outfile, trackInfo, qInfo.m_audio.CodecID, msAudio);
             }
 

@@ -279,6 +279,28 @@ namespace ValriNo
             }
         }
 
+        /// <summary>
+        /// Copies the opened source's video and audio track formats into the link, and its
+        /// duration into the result.
+        /// </summary>
+        private static void ProcessOpen(PrineLinSourceLib.MediaSourceFile mSource, DetectResult result)
+        {
+            int trackCount = mSource.GetTrackCount(240);
+            for (int i = 0; i < trackCount; i++)
+            {
+                int type = 0;
+                int No = 0;
+
+                mSource.GetTrackIndex(i, out type, out No);
+                if (type == (int)FM_TrackType.FM_TRACK_VIDEO)
+                    result.QualityInfo.m_video = new FormatCodecVideoAdapter((WelroTo.FormatCodecVideo)mSource.GetTrackCodecFormat(type, No));
+                else if (type == (int)FM_TrackType.FM_TRACK_AUDIO)
+                    result.QualityInfo.m_audio = new FormatCodecAudioAdapter((WelroTo.FormatCodecAudio)mSource.GetTrackCodecFormat(type, No));
+            }
+
+            result.duration = mSource.Duration;
+        }
+
         private static void ProcessPreview(PrineLinSourceLib.MediaSourceFile mSource, DetectResult r)
         {
             PrineLinUtilsLib.ThumbnailSearch ts = (PrineLinUtilsLib.ThumbnailSearch)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("87E4E71E-B87E-48E3-A1D0-3BED2AD18315")));
