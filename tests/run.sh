@@ -25,5 +25,6 @@ rtmp { server { listen 127.0.0.1:19350; application play { play $PWD/tests/data;
 CONF
 nginx -e "$rtmp/error.log" -p "$rtmp" -c "$rtmp/nginx.conf" &
 trap 'kill $! 2>/dev/null; rm -rf "$rtmp"' EXIT
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/19350) 2>/dev/null && break; sleep 0.2; done
 
 dotnet test tests/Program.Tests
