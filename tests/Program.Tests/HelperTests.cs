@@ -54,13 +54,14 @@ namespace Program.Tests
             Server.Page("/x/video.xml", "<?xml version=\"1.0\"?><video><file url=\"http://f.example/1.flv\" size=\"10\"/><title>First</title><title>Second</title></video>");
             Server.Page("/x/two.xml", "<video><file url=\"a\"/><file url=\"b\"/></video>");
             string url = Server.Url("127.0.0.1", "/x/video.xml");
+            string two = Server.Url("127.0.0.1", "/x/two.xml");
             Hashtable values = null;
 
             Assert.True(Misc.parseXML(url, "file", new List<string> { "url", "size" }, ref values));
             Assert.Equal("http://f.example/1.flv", values["url"]);
             Assert.Equal("10", values["size"]);
             Assert.False(Misc.parseXML(url, "file", new List<string> { "url", "bitrate" }, ref values));
-            Assert.False(Misc.parseXML(Server.Url("127.0.0.1", "/x/two.xml"), "file", new List<string> { "url" }, ref values));
+            Assert.False(Misc.parseXML(two, "file", new List<string> { "url" }, ref values));
 
             Server.Page("/x/spaced.xml", " \t<?xml version=\"1.0\"?><title>First</title>");
             values = null;
@@ -70,9 +71,9 @@ namespace Program.Tests
             Assert.False(Misc.parseXmlValues(url, new List<string> { "title", "author" }, ref values));
 
             values = null;
-            Assert.True(Misc.parseXmlValues(url.Replace("video.xml", "two.xml"), new List<string> { "file" }, new List<int> { 1 }, ref values));
+            Assert.True(Misc.parseXmlValues(two, new List<string> { "file" }, new List<int> { 1 }, ref values));
             values = null;
-            Assert.False(Misc.parseXmlValues(url.Replace("video.xml", "two.xml"), new List<string> { "file" }, new List<int> { 2 }, ref values));
+            Assert.False(Misc.parseXmlValues(two, new List<string> { "file" }, new List<int> { 2 }, ref values));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace Program.Tests
         /// A video track 1 and an audio track 2, each with its own tables, and an mdat that
         /// brings the file to the given length. Audio stsc: chunks 1-2 hold 3 samples, 3-4 hold 2.
         /// </summary>
-        internal static byte[] Mp4(int length)
+        private static byte[] Mp4(int length)
         {
             Func<int, string, int[], int[], int[], byte[]> trak = (id, handler, stsc, sizes, offsets) => Box("trak",
                 Box("tkhd", BigEndian(0, 0, 0, id), new byte[68]),
