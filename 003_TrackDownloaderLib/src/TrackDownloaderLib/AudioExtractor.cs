@@ -28,8 +28,7 @@ namespace TrackDownloaderLib
 
                 if (msAudio.Open(header) != 0)
                 {
-                    // Early returns skip muxer.Close and msAudio.Close; only the input FileStream
-                    // is released by the using block.
+                    File.Delete(header);
                     return 19;
                 }
 
@@ -46,6 +45,8 @@ namespace TrackDownloaderLib
 
                 if (muxer.Create(outfile) != 0)
                 {
+                    msAudio.Close();
+                    File.Delete(header);
                     return 18;
                 }
 
@@ -56,10 +57,11 @@ namespace TrackDownloaderLib
                     int sampleSize = trackInfo.DemuxInfo.SampleSizeInfo[i];
                     // Rejects a size larger than what remains in the file before the buffer is
                     // allocated, so a bad table entry cannot cause an oversized allocation or a
-                    // short read.
+                    // short read. The muxer and the source are still closed below.
                     if (sampleSize < 0 || sampleSize > fInAudio.Length - fInAudio.Position)
                     {
-                        return 23;
+                        result = 23;
+                        break;
                     }
 
                     byte[] buffer = new byte[sampleSize];
@@ -67,7 +69,8 @@ namespace TrackDownloaderLib
                     int bytesRead = fInAudio.Read(buffer, 0, sampleSize);
                     if (bytesRead != sampleSize)
                     {
-                        return 23;
+                        result = 23;
+                        break;
                     }
 
                     WelroTo.MediaDataPacket packet = (WelroTo.MediaDataPacket)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B9B2C56E-0BFF-41AD-9949-90D26A1A9332")));
@@ -84,6 +87,7 @@ namespace TrackDownloaderLib
 
                 muxer.Close();
                 msAudio.Close();
+                File.Delete(header);
             }
 
             return result;
@@ -91,7 +95,7 @@ namespace TrackDownloaderLib
 
         /// <summary>
         /// Saves at most about the first half megabyte of the stream to a new temp file and returns
-        /// that file's path. The temp file is not deleted here.
+        /// that file's path. The temp file is not deleted here, but by AddAACHeader.
         /// </summary>
         static string DownloadHeader(string url)
         {
@@ -127,7 +131,7 @@ namespace TrackDownloaderLib
 
         /// <summary>
         /// Copies the chosen track into outfile without re-encoding it, through the converter.
-        /// mSource is opened here and never closed here.
+        /// mSource is opened here and never closed here: the caller closes it.
         /// </summary>
         public static uint ExtractAudioTrack(string infile, string outfile, AlvaLin.TrackDownloadInfo trackInfo, AlvaLin.CodecID codecID, PrineLinSourceLib.MediaSourceFile mSource)
         {
@@ -232,6 +236,7 @@ namespace TrackDownloaderLib
             {
                 PrineLinSourceLib.MediaSourceFile msAudio = (PrineLinSourceLib.MediaSourceFile)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6F4CD50A-D00D-4816-A908-652393DD3076")));
                 result = ExtractAudioTrack(infile, outfile, trackInfo, qInfo.m_audio.CodecID, msAudio);
+                msAudio.Close();
             }
 
             return result;

@@ -44,7 +44,7 @@ namespace TrackDownloaderLib
 			{
 				type = UriType.NOT_DEF;
 			}
-			else if(uri.Contains("http") || uri.Contains("www"))
+			else if(uri.StartsWith("http") || uri.StartsWith("www"))
 			{ 
 				type = UriType.HTTP_FILE;
 			}
@@ -83,7 +83,7 @@ namespace TrackDownloaderLib
 		
 			try
 			{
-				
+				sampleCountInOneChunkList.Clear();
 				int chunkNum = chunkOffset.Count;
 				int[] keyArr = new int[sampleCountInOneChunk.Count];
 				List<int> tmpList = new List<int>();
@@ -130,8 +130,6 @@ namespace TrackDownloaderLib
 
 					for(; index < diff; index++ )
 					{	
-						// The result is appended to a field list that is never cleared, so a
-						// second call adds the same counts again.
 						sampleCountInOneChunkList.Add(Convert.ToInt32(sampleCountInOneChunk[keyArr[i]]));
 					}
 				}
@@ -213,6 +211,10 @@ namespace TrackDownloaderLib
 
 			try
 			{
+				chunkOffset.Clear();
+				sampleCountInOneChunk.Clear();
+				sampleSize.Clear();
+				isStscProcessed = isStszProcessed = isStcoProcessed = false;
                 State.ErrorCode code;
                 if ((code = this.generalError = this.getFileLength(ref fileSize)) != State.ErrorCode.ALL_RIGTH)
                 {
@@ -509,7 +511,7 @@ namespace TrackDownloaderLib
 																									//байты 8-11 - samples_per_chunk
 																									//байты 12-15 - id_sample_description
 
-																									if((k + 24 * (m + 1)) >= buffer.Length)
+																									if((k + 24 + 12 * m) >= buffer.Length)
 																									{
 																										break;
 																									}
