@@ -123,6 +123,8 @@ namespace Program.Tests
             Assert.Equal(1.5 * 1024 * 1024, Misc.TotalBytes("1,5 Mb"));
             Assert.Equal(12288, Misc.TotalBytes("12 Kb"));
             Assert.Equal(10, Misc.TotalBytes("10"));
+            Assert.Equal(2048, Misc.TotalBytes("2 Kb"));
+            Assert.Equal(7 * 1024 * 1024, Misc.TotalBytes("Size: 7 Mb"));
         }
 
         [Fact]
@@ -130,7 +132,7 @@ namespace Program.Tests
         {
             string text = null;
             Assert.True(HexOperations.fromUTF8toString("%D0%9F%D1%80+a%2Bb", ref text));
-            Assert.Equal("Пр a b", text);
+            Assert.Equal("Пр a+b", text);
             Assert.False(HexOperations.fromUTF8toString(null, ref text));
             Assert.Equal("http://v.example/a b", HexOperations.FromFacebookString("http\\u00253A\\u00252F\\u00252Fv.example\\u00252Fa\\u002520b"));
         }

@@ -29,14 +29,14 @@ namespace ValriNo
             String GALX = Regex.Match(htmlDoc, "name=\"GALX\".*?value=\"(.+?)\"", RegexOptions.Singleline).Groups[1].ToString();
             String dsh = Regex.Match(htmlDoc, "name=\"dsh\".*?id=\"dsh\".*?value=\"(.+?)\"", RegexOptions.Singleline).Groups[1].ToString();
             
-            // Placeholders: {0} dsh, {1} GALX, {2} user name, {3} password; these are inserted
-            // without URL-encoding.
+            // Placeholders: {0} dsh, {1} GALX, {2} user name, {3} password; the user name and
+            // password are URL-encoded.
             String tpl = "continue=http://www.youtube.com/signin?action_handle_signin=true&feature=header&nomobiletemp=1&hl=ru_RU&next=%2F&service=youtube&uilel=3&dsh=-{0}&ltmpl=sso&hl=ru_RU&ltmpl=sso&GALX={1}&pstMsg=1&dnConn=&checkConnection=youtube:163:1&checkedDomains=youtube&timeStmp=&secTok=&Email={2}&Passwd={3}&signIn=Войти&PersistentCookie=yes&rmShown=1";            
-            String postData = String.Format(tpl, dsh, GALX, userName, password);
+            String postData = String.Format(tpl, dsh, GALX, Uri.EscapeDataString(userName), Uri.EscapeDataString(password));
 
             //prepare post data
 
-            byte[] data = Encoding.ASCII.GetBytes(postData);
+            byte[] data = Encoding.UTF8.GetBytes(postData);
 
             // prepare request
             HttpWebRequest request =  GlobalSettings.HttpGen.Instance().CreateRequest("https://accounts.google.com/ServiceLoginAuth");
@@ -49,12 +49,13 @@ namespace ValriNo
             request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
-            // ContentLength must match the ASCII byte count written below.
+            // ContentLength must match the UTF-8 byte count written below.
             request.ContentLength = data.Length;
             
-            Stream requestStream = request.GetRequestStream();
-            requestStream.Write(data, 0, data.Length);
-            requestStream.Close();
+            using (Stream requestStream = request.GetRequestStream())
+            {
+                requestStream.Write(data, 0, data.Length);
+            }
 
             String authLocation = null;
             using (HttpWebResponse response =(HttpWebResponse) GlobalSettings.HttpGen.Instance().GetResponse(request))
@@ -193,8 +194,8 @@ namespace ValriNo
         }
 
         /// <summary>
-        /// Sets outputUrl to the Location header for 3xx statuses, otherwise to the literal "not
-        /// redirected".
+        /// Sets outputUrl to the Location header for 3xx statuses (null when there is none),
+        /// otherwise to the literal "not redirected".
         /// </summary>
         public static void redirect(String inputUrl, ref String outputUrl)
         {
@@ -219,7 +220,7 @@ namespace ValriNo
                 response.StatusCode == HttpStatusCode.UseProxy ||
                 response.StatusCode == HttpStatusCode.TemporaryRedirect ||
                 response.StatusCode == HttpStatusCode.RedirectKeepVerb)
-                outputUrl = response.Headers["Location"].ToString();
+                outputUrl = response.Headers["Location"];
             else
                 outputUrl = "not redirected";
 
@@ -251,9 +252,10 @@ namespace ValriNo
 
                 byte[] byteArray = encoding.GetBytes(data);
 
-                Stream newStream = request.GetRequestStream();
-                newStream.Write(byteArray, 0, byteArray.Length);
-                newStream.Close();
+                using (Stream newStream = request.GetRequestStream())
+                {
+                    newStream.Write(byteArray, 0, byteArray.Length);
+                }
             }
             else
             {
@@ -261,13 +263,11 @@ namespace ValriNo
             }
 
 
-            HttpWebResponse response = GlobalSettings.HttpGen.Instance().GetResponse(request);
-
-            StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-
-            htmlDoc = sr.ReadToEnd();
-            sr.Close();
-            response.Close();
+            using (HttpWebResponse response = GlobalSettings.HttpGen.Instance().GetResponse(request))
+            using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+            {
+                htmlDoc = sr.ReadToEnd();
+            }
         }
     }
 }

@@ -18,11 +18,11 @@ namespace ValriNo
             }
             try
             {
-                str = Uri.UnescapeDataString(hexCode);
+                // Plus signs are turned into spaces before unescaping, so an escaped %2B stays a
+                // plus sign.
+                str = hexCode.Replace('+', ' ');
 
-                // Plus signs are turned into spaces after unescaping, so an escaped %2B also ends
-                // up as a space.
-                str = str.Replace('+', ' ');
+                str = Uri.UnescapeDataString(str);
             }
             catch
             {

@@ -593,19 +593,20 @@ namespace ValriNo
             request.Credentials = CredentialCache.DefaultCredentials;
             request.Timeout = 99999000;
 
-            var response = GlobalSettings.HttpGen.Instance().GetResponse(request);
-            Stream receiveStream = response.GetResponseStream();
+            using (var response = GlobalSettings.HttpGen.Instance().GetResponse(request))
+            {
+                Stream receiveStream = response.GetResponseStream();
 
-            BinaryReader reader = new BinaryReader(receiveStream);
+                BinaryReader reader = new BinaryReader(receiveStream);
 
-            byteSeq = new byte[finalPos - startPos];
+                byteSeq = new byte[finalPos - startPos];
 
-            // ReadBytes can return fewer bytes when the stream ends early, replacing the array
-            // allocated above.
-            byteSeq = reader.ReadBytes(finalPos - startPos);
+                // ReadBytes can return fewer bytes when the stream ends early, replacing the array
+                // allocated above.
+                byteSeq = reader.ReadBytes(finalPos - startPos);
 
-            response.Close();
-            reader.Close();
+                reader.Close();
+            }
 
             if (byteSeq == null || byteSeq.Length <= 0)
             {
@@ -764,9 +765,9 @@ namespace ValriNo
         {
             double totalSize = 0;
 
-            // The pattern can match empty at position 0, so text not starting with a digit gives
-            // an empty group and Double.Parse throws.
-            Match sizeMatch = Regex.Match(p, @"(\d+,{0,1}\d+)*");
+            // The first number in the text, with an optional decimal comma; text without one
+            // gives 0.
+            Match sizeMatch = Regex.Match(p, @"(\d+(,\d+)?)");
             String size = null;
             if (sizeMatch.Success)
             {
