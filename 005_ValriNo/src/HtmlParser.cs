@@ -44,6 +44,7 @@ namespace ValriNo
         /// </summary>
         public void Open()
         {
+            m_isCompleted = false;
             m_worker = new BackgroundWorker();
             m_worker.DoWork += new DoWorkEventHandler(m_worker_DoOpen);
             m_worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(m_worker_OpenCompleted);
@@ -161,11 +162,15 @@ namespace ValriNo
                 {
                     System.Threading.Thread.Sleep(100);
                 }
-                // If the single child fails, m_info stays as it was. The m_siteID assignment below
-                // then needs a non-null value.
+                // If the single child fails, its error is this parser's and m_info stays as it was.
                 if (parser.m_error == 0)
                 {
                     this.m_info = parser.m_info;
+                }
+                else
+                {
+                    m_error = parser.m_error;
+                    return;
                 }
             }
             else

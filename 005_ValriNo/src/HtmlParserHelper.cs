@@ -106,6 +106,7 @@ namespace ValriNo
             // A SocketException from this constructor is what the caller maps to a connection
             // error code.
             TcpClient tClient = new System.Net.Sockets.TcpClient(uri.Host, uri.Port);
+            tClient.Close();
         }
         /// <summary>
         /// DNS is checked first, so a machine with no network reports no internet rather than a

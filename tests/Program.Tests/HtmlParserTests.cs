@@ -77,6 +77,11 @@ namespace Program.Tests
             Assert.Equal("Blog", list.m_title);
             Assert.Equal(new[] { "One", "Two" }, list.m_videoInfo.ConvertAll(v => v.m_title));
             Assert.Equal(65u, Parse(Server.Url("127.0.0.1", "/plain")).Error);
+
+            Server.Page("/blog/one-gone", "<title>Blog</title><iframe src=\"" + Server.Url("www.youtube.com", "/embed/gone") + "\"></iframe>");
+            HtmlParser single = Parse(Server.Url("127.0.0.1", "/blog/one-gone"));
+            Assert.Equal(ConnectionError.ProtocolError, single.Error);
+            Assert.Null(single.MediaInfo);
         }
 
         [Fact]
