@@ -53,6 +53,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AThumbnailThatCannotBeFetchedOrDecodedLeavesNoPreview()
+        {
+            Server.Serve("/d/alive.mp4", new byte[10], "video/mp4");
+            Server.Page("/d/not-an-image.png", "<html>gone</html>");
+
+            foreach (string thumbnail in new[] { "http://127.0.0.1:1/thumb.png", Server.Url("127.0.0.1", "/d/not-an-image.png") })
+            {
+                SingleVideoInfo info = Detect(new SingleVideoInfo { m_thumbnail = thumbnail }, DetectMode.FMHttpRequest, Server.Url("127.0.0.1", "/d/alive.mp4"));
+
+                Assert.Equal(10, Assert.Single(info.VideoLink).m_size);
+                Assert.Null(info.PreviewBitmap);
+            }
+        }
+
+        [Fact]
         public void RtmpProbeReadsTheStreamMetadataAndDropsMissingStreams()
         {
             SingleVideoInfo info = Detect(new SingleVideoInfo(), DetectMode.FMHttpRequest, RtmpServer + "sample.flv", RtmpServer + "missing.flv");

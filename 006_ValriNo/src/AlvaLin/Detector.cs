@@ -40,9 +40,9 @@ namespace AlvaLin
 
         private void ProcessDetect(SingleVideoInfo info, DetectMode level)
         {
-            for (int i = 0; i < info.VideoLink.Count; ++i)
+            // Workers remove dead links from VideoLink while this loop runs, so it walks a copy.
+            foreach (QualityInfo l in info.VideoLink.ToArray())
             {
-                QualityInfo l = info.VideoLink[i];
                 // RTMP links always take the normal path whatever the mode, because that path
                 // handles both HTTP and RTMP.
                 if (level == DetectMode.FMHttpRequest || l.m_protocol == Protocol.rtmp)
@@ -106,13 +106,31 @@ namespace AlvaLin
             }
             catch
             {
-                // On any failure the request is retried once with the link's cookies; an exception
-                // here is not caught.
-                req = HttpGen.Instance().CreateRequest(url, SerializeableCookie.Convert(qInfo.m_cookie));
-                resp = HttpGen.Instance().GetResponse(req);
+                // On any failure the request is retried once with the link's cookies; if that
+                // fails too, there is no preview.
+                try
+                {
+                    req = HttpGen.Instance().CreateRequest(url, SerializeableCookie.Convert(qInfo.m_cookie));
+                    resp = HttpGen.Instance().GetResponse(req);
+                }
+                catch
+                {
+                    return null;
+                }
             }
-            using (System.IO.Stream s = resp.GetResponseStream())
-                bitmap = new Bitmap(s);
+            // GDI+ needs a bitmap's source stream for the bitmap's lifetime, so the decoded image
+            // is copied into a bitmap of its own before the stream is closed. An answer that is
+            // not an image gives no preview.
+            try
+            {
+                using (System.IO.Stream s = resp.GetResponseStream())
+                using (Bitmap decoded = new Bitmap(s))
+                    bitmap = new Bitmap(decoded);
+            }
+            catch
+            {
+                return null;
+            }
 
             return bitmap;
         }

@@ -275,6 +275,7 @@ namespace ValriNo
                 mSource.Close();
                 inStream.Close();
                 oStream.Close();
+                System.IO.File.Delete(pFile);
                 return result;
             }
         }
@@ -337,10 +338,13 @@ namespace ValriNo
             // Index 0 is the line size of the first plane; the Bitmap uses it as its stride.
             int line_size = d[0];
             byte[] data = (byte[])d.GetSafeArray();
-            // The Bitmap reads from this unmanaged memory directly, so it must outlive the bitmap.
+            // The frame Bitmap reads from this unmanaged memory directly, so the preview is a copy
+            // that owns its pixels, and the memory is freed after the copy.
             IntPtr safeBuffer = Marshal.AllocHGlobal(data.Length);
             Marshal.Copy(data, 0, safeBuffer, data.Length);
-            r.preview = new Bitmap(d.Width, d.Height, line_size, System.Drawing.Imaging.PixelFormat.Format24bppRgb, safeBuffer);
+            using (Bitmap frame = new Bitmap(d.Width, d.Height, line_size, System.Drawing.Imaging.PixelFormat.Format24bppRgb, safeBuffer))
+                r.preview = new Bitmap(frame);
+            Marshal.FreeHGlobal(safeBuffer);
         }
 
         private static System.IO.Stream GetResponceStream(DetectResult r, System.IO.Stream inStream)
