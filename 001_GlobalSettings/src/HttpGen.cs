@@ -71,10 +71,10 @@ namespace GlobalSettings
 				{
 					if (m_instance == null)
 					{
-						m_instance = new HttpGen();
-						// Runs after construction, so any HttpWebResponse created before the first
-						// Instance call still uses strict header parsing.
+						// Runs before the instance is published, so a caller that takes the
+						// unlocked path never gets it with strict header parsing still on.
 						ToggleAllowUnsafeHeaderParsing(true);
+						m_instance = new HttpGen();
 					}
 				}
 			return m_instance;
