@@ -29,7 +29,7 @@ namespace TrackDownloaderLib
                 if (msAudio.Open(header) != 0)
                 {
                     File.Delete(header);
-                    return 19;
+                    return AlvaLin.DownloaderError.CannotGetRemoteFileInfo;
                 }
 
                 WelroTo.IFormatCodecBase codec = msAudio.GetTrackCodecFormat((int)trackInfo.TrackType, (int)trackInfo.TrackNumber);
@@ -47,7 +47,7 @@ namespace TrackDownloaderLib
                 {
                     msAudio.Close();
                     File.Delete(header);
-                    return 18;
+                    return AlvaLin.DownloaderError.CannotOpenFile;
                 }
 
                 // infile must hold the samples back to back in table order, because each read
@@ -60,7 +60,7 @@ namespace TrackDownloaderLib
                     // short read. The muxer and the source are still closed below.
                     if (sampleSize < 0 || sampleSize > fInAudio.Length - fInAudio.Position)
                     {
-                        result = 23;
+                        result = AlvaLin.DownloaderError.UnknownError;
                         break;
                     }
 
@@ -69,7 +69,7 @@ namespace TrackDownloaderLib
                     int bytesRead = fInAudio.Read(buffer, 0, sampleSize);
                     if (bytesRead != sampleSize)
                     {
-                        result = 23;
+                        result = AlvaLin.DownloaderError.UnknownError;
                         break;
                     }
 
@@ -108,7 +108,7 @@ namespace TrackDownloaderLib
             using (var response = GlobalSettings.HttpGen.Instance().GetResponse(request))
             using (var stream = response.GetResponseStream())
             {
-                byte[] buffer = new byte[1024 * 1024 / 2]; // 0.5 MB
+                byte[] buffer = new byte[totalbytes];
 
                 int bytesRead = 0;
                 int readSoFar = 0;
@@ -141,7 +141,7 @@ namespace TrackDownloaderLib
             {              
                 if (mSource.Open(infile) != 0)
                 {
-                    result = 19;
+                    result = AlvaLin.DownloaderError.CannotGetRemoteFileInfo;
                 }
                 else
                 {
@@ -178,7 +178,7 @@ namespace TrackDownloaderLib
                     // call never returns.
                     if (converter.Save(outfile) != 0)
                     {
-                        result = 23;
+                        result = AlvaLin.DownloaderError.UnknownError;
                     }
                     else
                         while (converter.Progress >= 0)

@@ -114,7 +114,7 @@ namespace ValriNo
             }
             catch (UnsupportedSiteException)
             {
-                m_error = 65;
+                m_error = ParserError.UNSUPPORTED_SITE;
             }
             catch (SocketException e1)
             {
@@ -122,15 +122,15 @@ namespace ValriNo
             }
             catch (InternetNotConnectedException)
             {
-                m_error = 134;
+                m_error = ConnectionError.NetworkDown;
             }
             catch (ProxyErrorException)
             {
-                m_error = 142;
+                m_error = ConnectionError.ProxyError;
             }
             catch (Exception)
             {
-                m_error = 67;
+                m_error = ParserError.INPUT_URL_ERROR;
             }
 
             // Parsing starts only when the site lookup and the reachability checks both succeeded.
@@ -194,7 +194,7 @@ namespace ValriNo
             this.m_info.m_siteID = m_site.SiteID;
         }
         /// <summary>
-        /// Runs login, then parse. Code 74 means a redirect: the redirect address is reopened, and
+        /// Runs login, then parse. VIDEO_FROM_OTHER_SITE means a redirect: the redirect address is reopened, and
         /// the original address and site are restored afterwards.
         /// </summary>
         private void ProcessSite(string url)
@@ -212,7 +212,7 @@ namespace ValriNo
                         // again.
                         alreadyTryCapture = true;
                     }
-                    if (m_error == 74)
+                    if (m_error == ParserError.VIDEO_FROM_OTHER_SITE)
                     {
                         m_redirectInfo = new RedirectInfo();
                         m_redirectInfo.m_originalUrl = m_info.m_url;
@@ -226,7 +226,7 @@ namespace ValriNo
             }
             catch (ValriNo.SupportedSite.ParserException)
             {
-                m_error = 66;
+                m_error = ParserError.PARSING_ERROR;
             }
             catch(WebException e)
             {
@@ -238,7 +238,7 @@ namespace ValriNo
             }
             catch (Exception)
             {
-                m_error = 76;
+                m_error = ParserError.UNKNOWN_ERROR;
             }
             finally
             {
@@ -292,11 +292,11 @@ namespace ValriNo
             if (site.LoginInfoExists())
             {
                 if (site.Login(url) == false)
-                    m_error = 69;
+                    m_error = ParserError.LOGIN_FAILED;
             }
             else if (site.MandatoryLogin)
             {
-                m_error = 70;
+                m_error = ParserError.AUTH_NEEDED;
                 return;
             }
         }

@@ -3,7 +3,7 @@ using System;
 namespace ValriNo.SupportedSite
 {
     /// <summary>
-    /// Thrown when a page can't be parsed at all; HtmlParser reports it as 66.
+    /// Thrown when a page can't be parsed at all; HtmlParser reports it as ParserError.PARSING_ERROR.
     /// </summary>
     public class ParserException : Exception
     {
