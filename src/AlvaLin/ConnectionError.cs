@@ -105,7 +105,7 @@ namespace AlvaLin
             }
             else if (ex.SocketErrorCode == SocketError.HostDown)
             {
-                error = HostDown; ;
+                error = HostDown;
             }
             else if (ex.SocketErrorCode == SocketError.HostUnreachable)
             {

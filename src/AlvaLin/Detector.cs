@@ -52,7 +52,7 @@ namespace AlvaLin
                     // A separate media source is created on the calling thread for each link and
                     // handed to its worker.
                     PrineLinSourceLib.MediaSourceFile mSource = (PrineLinSourceLib.MediaSourceFile)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("6F4CD50A-D00D-4816-A908-652393DD3076")));
-                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback((object o) => ProcessDetectResult(DetectorHelper.ProcessFFMpegDetect(l, mSource))));
+                    System.Threading.ThreadPool.QueueUserWorkItem((object o) => ProcessDetectResult(DetectorHelper.ProcessFFMpegDetect(l, mSource)));
                 }
             }
         }

@@ -20,8 +20,7 @@ namespace AlvaLin
         /// </summary>
         static public System.Net.Cookie CreateCookie(SerializeableCookie c)
         {
-            System.Net.Cookie returnValue = new System.Net.Cookie(c.Name, c.Value, c.Path, c.Domain);
-            return returnValue;
+            return new System.Net.Cookie(c.Name, c.Value, c.Path, c.Domain);
         }
 
         /// <summary>

@@ -88,20 +88,13 @@ namespace GlobalSettings
 		private CookieContainer GetCookieContainerPerThread()
 		{
 			int threadId = Thread.CurrentThread.ManagedThreadId;
-			try
+			lock (typeof(HttpGen))
 			{
-				lock (typeof(HttpGen))
+				if (m_cookieContainer.ContainsKey(threadId) == false)
 				{
-					if (m_cookieContainer.ContainsKey(threadId) == false)
-					{
-						CookieContainer c = new CookieContainer();
-						m_cookieContainer.Add(threadId, c);
-					}
-					return m_cookieContainer[threadId];
+					m_cookieContainer.Add(threadId, new CookieContainer());
 				}
-			}
-			finally
-			{
+				return m_cookieContainer[threadId];
 			}
 		}
 
@@ -120,20 +113,13 @@ namespace GlobalSettings
 		{
 			int threadId = Thread.CurrentThread.ManagedThreadId;
 
-			try
+			lock (typeof(HttpGen))
 			{
-				lock (typeof(HttpGen))
+				if (m_cookieContainer.ContainsKey(threadId))
 				{
-					if (m_cookieContainer.ContainsKey(threadId))
-					{
-						m_cookieContainer.Remove(threadId);
-						CookieContainer c = new CookieContainer();
-						m_cookieContainer.Add(threadId, c);
-					}
+					m_cookieContainer.Remove(threadId);
+					m_cookieContainer.Add(threadId, new CookieContainer());
 				}
-			}
-			finally
-			{
 			}
 		}
 

@@ -19,11 +19,6 @@ namespace Interface
                 // share one entry, and entries are never removed.
                 string key = stream.GetHashCode().ToString();
 
-                if (false == stream2progress.ContainsKey(key))
-                {
-                    stream2progress[key] = 0;
-                }
-
                 stream2progress[key] = progress;
             }
         }

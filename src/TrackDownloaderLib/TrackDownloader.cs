@@ -263,7 +263,7 @@ namespace TrackDownloaderLib
 
     public long TotalSize
     {
-        get { return (long) this.totalAudioSize; }
+        get { return this.totalAudioSize; }
     }
 
     public List<int> SampleSizeInfo

@@ -53,8 +53,7 @@ namespace ValriNo
 
             if (l.m_protocol == Protocol.http)
             {
-                HttpWebRequest req = null;
-                req = HttpGen.Instance().CreateRequest(l.m_url, SerializeableCookie.Convert(l.m_cookie));
+                HttpWebRequest req = HttpGen.Instance().CreateRequest(l.m_url, SerializeableCookie.Convert(l.m_cookie));
                 // A 30-second timeout, so one slow host cannot hold up completion for long.
                 req.Timeout = 30000;
                 HttpWebResponse resp = null;
@@ -331,9 +330,9 @@ namespace ValriNo
             res.PixelFormat = (int)WelroTo.AVPixelFormat.AV_PIX_FMT_BGR24;
 
             res.PutData(d);
-            object outD = res.GetData() as WelroTo.IMediaDataVideo;
+            WelroTo.IMediaDataVideo outD = res.GetData() as WelroTo.IMediaDataVideo;
             System.Runtime.InteropServices.Marshal.ReleaseComObject(d);
-            d = (WelroTo.IMediaDataVideo)outD;
+            d = outD;
 
             // Index 0 is the line size of the first plane; the Bitmap uses it as its stride.
             int line_size = d[0];

@@ -58,7 +58,7 @@ namespace ValriNo
             }
 
             String authLocation = null;
-            using (HttpWebResponse response =(HttpWebResponse) GlobalSettings.HttpGen.Instance().GetResponse(request))
+            using (HttpWebResponse response = GlobalSettings.HttpGen.Instance().GetResponse(request))
             {
                 if (response.StatusCode == HttpStatusCode.Found)
                 {

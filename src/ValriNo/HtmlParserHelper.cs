@@ -128,8 +128,7 @@ namespace ValriNo
                 // timeout.
                 if (string.IsNullOrEmpty(GlobalSettings.HttpGen.Instance().GlobalInfo.m_proxy) == false)
                 {
-                    HttpWebRequest request;
-                    request = GlobalSettings.HttpGen.Instance().CreateRequest("https://www.google.com");
+                    HttpWebRequest request = GlobalSettings.HttpGen.Instance().CreateRequest("https://www.google.com");
                     request.Timeout = 10000;
                     GlobalSettings.HttpGen.Instance().GetResponse(request);
                 }

@@ -599,10 +599,7 @@ namespace ValriNo
 
                 BinaryReader reader = new BinaryReader(receiveStream);
 
-                byteSeq = new byte[finalPos - startPos];
-
-                // ReadBytes can return fewer bytes when the stream ends early, replacing the array
-                // allocated above.
+                // ReadBytes returns fewer bytes when the stream ends early.
                 byteSeq = reader.ReadBytes(finalPos - startPos);
 
                 reader.Close();
