@@ -41,18 +41,18 @@ namespace AlvaLin
         private void ProcessDetect(SingleVideoInfo info, DetectMode level)
         {
             // Workers remove dead links from VideoLink while this loop runs, so it walks a copy.
-            foreach (QualityInfo l in info.VideoLink.ToArray())
+            foreach (QualityInfo link in info.VideoLink.ToArray())
             {
                 // RTMP links always take the normal path whatever the mode, because that path
                 // handles both HTTP and RTMP.
-                if (level == DetectMode.FMHttpRequest || l.m_protocol == Protocol.rtmp)
-                    System.Threading.ThreadPool.QueueUserWorkItem((object o) => { ProcessDetectResult(DetectorHelper.ProcessNormalDetect(l)); });
+                if (level == DetectMode.FMHttpRequest || link.m_protocol == Protocol.rtmp)
+                    System.Threading.ThreadPool.QueueUserWorkItem((object o) => { ProcessDetectResult(DetectorHelper.ProcessNormalDetect(link)); });
                 else
                 {
                     // A separate media source is created on the calling thread for each link and
                     // handed to its worker.
                     PrineLinSourceLib.MediaSourceFile mSource = (PrineLinSourceLib.MediaSourceFile)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("6F4CD50A-D00D-4816-A908-652393DD3076")));
-                    System.Threading.ThreadPool.QueueUserWorkItem((object o) => ProcessDetectResult(DetectorHelper.ProcessFFMpegDetect(l, mSource)));
+                    System.Threading.ThreadPool.QueueUserWorkItem((object o) => ProcessDetectResult(DetectorHelper.ProcessFFMpegDetect(link, mSource)));
                 }
             }
         }

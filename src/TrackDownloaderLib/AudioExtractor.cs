@@ -155,11 +155,11 @@ namespace TrackDownloaderLib
                     for (int i = 0; i < trackCount; i++)
                     {
                         int type = 0;
-                        int No = 0;
+                        int trackNumber = 0;
 
-                        mSource.GetTrackIndex(i, out type, out No);
+                        mSource.GetTrackIndex(i, out type, out trackNumber);
                         if (type != (int)trackInfo.TrackType)
-                            mSource.SetTrackEnabled(type, No, 0);
+                            mSource.SetTrackEnabled(type, trackNumber, 0);
                     }
 
                     mSource.SetTrackCompressed((int)trackInfo.TrackType, (int)trackInfo.TrackNumber, 1);

@@ -170,25 +170,25 @@ namespace TrackDownloaderLib
 			try
 			{			
 			
-				List<int> res = new List<int>();		
+				List<int> chunkSizes = new List<int>();		
 				
 				int index = 0;
-				int tmp = 0;
+				int chunkSize = 0;
 				int numberOfSamples = sampleCountInOneChunkList.Count;
 				
 				for(int i = 0; i < numberOfSamples; i++)
 				{
-					tmp = 0;
+					chunkSize = 0;
 					for(int j = 0; j < sampleCountInOneChunkList[i]; j++){
-						tmp += (sampleSize[index + j]);
+						chunkSize += (sampleSize[index + j]);
 					}
 					
-					res.Add(tmp);
+					chunkSizes.Add(chunkSize);
 					
 					index += sampleCountInOneChunkList[i];		
 				}
 				
-				return res;
+				return chunkSizes;
 			}
 			catch(Exception ex)
 			{
@@ -347,15 +347,15 @@ namespace TrackDownloaderLib
 							break;
 						}
 						
-						char tmp = (char) buffer[i + 1];
-						if (tmp.Equals('k'))
+						char letter = (char) buffer[i + 1];
+						if (letter.Equals('k'))
 						{
 							if((i + 2) >= buffer.Length){
 								break;
 							}
 								
-							tmp = (char) buffer[i + 2];
-							if (tmp.Equals('h'))
+							letter = (char) buffer[i + 2];
+							if (letter.Equals('h'))
 							{
 
 
@@ -364,8 +364,8 @@ namespace TrackDownloaderLib
 									break;
 								}
 								
-								tmp = (char) buffer[i + 3];
-								if (tmp.Equals('d'))
+								letter = (char) buffer[i + 3];
+								if (letter.Equals('d'))
 								{
 									//берем track id хедера и сравниваем его с заданным
 										
@@ -390,8 +390,8 @@ namespace TrackDownloaderLib
 										for (int j = i; j < buffer.Length; j++)
 										{
 											
-											tmp = (char) buffer[j];
-											if (tmp.Equals('h'))
+											letter = (char) buffer[j];
+											if (letter.Equals('h'))
 											{
 												
 												if((j + 1) >= buffer.Length)
@@ -399,8 +399,8 @@ namespace TrackDownloaderLib
 													break;
 												}
 												
-												tmp = (char) buffer[j + 1];
-												if (tmp.Equals('d'))
+												letter = (char) buffer[j + 1];
+												if (letter.Equals('d'))
 												{
 													
 													
@@ -409,9 +409,9 @@ namespace TrackDownloaderLib
 														break;
 													}
 													
-													tmp = (char) buffer[j + 2];
+													letter = (char) buffer[j + 2];
 
-													if (tmp.Equals('l'))
+													if (letter.Equals('l'))
 													{
 														
 														if((j + 3) >= buffer.Length)
@@ -419,8 +419,8 @@ namespace TrackDownloaderLib
 															break;
 														}
 														
-														tmp = (char) buffer[j + 3];
-														if (tmp.Equals('r'))
+														letter = (char) buffer[j + 3];
+														if (letter.Equals('r'))
 														{
 															//проверяем, действительно ли обнаружили "hdlr", а не совпадения букв
 															if((j + 15) >= buffer.Length)
@@ -432,17 +432,17 @@ namespace TrackDownloaderLib
 															// version/flags and pre_defined). Checking "soun"
 															// stops plain letter matches and non-audio handlers
 															// from counting.
-															char tmp2 = (char) buffer[j + 12];
-															if(tmp2.Equals('s'))
+															char handlerLetter = (char) buffer[j + 12];
+															if(handlerLetter.Equals('s'))
 															{
-																tmp2 = (char) buffer[j + 13];
-																if(tmp2.Equals('o'))
+																handlerLetter = (char) buffer[j + 13];
+																if(handlerLetter.Equals('o'))
 																{
-																	tmp2 = (char) buffer[j + 14];
-																	if(tmp2.Equals('u'))
+																	handlerLetter = (char) buffer[j + 14];
+																	if(handlerLetter.Equals('u'))
 																	{
-																		tmp2 = (char) buffer[j + 15];
-																		if(tmp2.Equals('n'))
+																		handlerLetter = (char) buffer[j + 15];
+																		if(handlerLetter.Equals('n'))
 																		{
 																			//нашли кусок 
 																			// передвигаемся к stbl
@@ -452,8 +452,8 @@ namespace TrackDownloaderLib
 																			for (int k = j + 16; k < buffer.Length; k++)
 																			{
 																				
-																				tmp = (char) buffer[k];
-																				if (tmp.Equals('s'))
+																				letter = (char) buffer[k];
+																				if (letter.Equals('s'))
 																				{
 																					//stsc
 																					//stsz
@@ -465,8 +465,8 @@ namespace TrackDownloaderLib
 																						break;
 																					}
 																					
-																					tmp = (char) buffer[k + 1];
-																					if (tmp.Equals('t'))
+																					letter = (char) buffer[k + 1];
+																					if (letter.Equals('t'))
 																					{
 																						
 																						if((k + 2) >= buffer.Length)
@@ -474,8 +474,8 @@ namespace TrackDownloaderLib
 																							break;
 																						}
 																						
-																						tmp = (char) buffer[k + 2];
-																						if (tmp.Equals('s'))
+																						letter = (char) buffer[k + 2];
+																						if (letter.Equals('s'))
 																						{
 																							
 																							if((k + 3) >= buffer.Length)
@@ -483,8 +483,8 @@ namespace TrackDownloaderLib
 																								break;
 																							}
 																							
-																							tmp = (char) buffer[k + 3];
-																							if (tmp.Equals('c'))
+																							letter = (char) buffer[k + 3];
+																							if (letter.Equals('c'))
 																							{
 																								//stsc найден
 																								
@@ -548,7 +548,7 @@ namespace TrackDownloaderLib
 																									return State.ErrorCode.ALL_RIGTH; 
 																								 }
 																								
-																							} else if(tmp.Equals('z'))
+																							} else if(letter.Equals('z'))
 																							{
 																								//stsz найден
 																								
@@ -631,15 +631,15 @@ namespace TrackDownloaderLib
 																							// Reached only when the third letter is not 's'. k+2
 																							// is 'c' here and k+3 must be 'o' for stco. 64-bit
 																							// co64 offsets are not recognised.
-																							if(tmp.Equals('c'))
+																							if(letter.Equals('c'))
 																							{
 																								if((k + 3) >= buffer.Length)
 																								{
 																									break;
 																								}
 																								
-																								tmp = (char) buffer[k + 3];
-																								if (tmp.Equals('o'))
+																								letter = (char) buffer[k + 3];
+																								if (letter.Equals('o'))
 																								{
 																									//stco found
 																									

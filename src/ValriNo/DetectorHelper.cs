@@ -30,13 +30,13 @@ namespace ValriNo
                 DetectorHelper.AssingProtocol(ref q.m_protocol, q.m_url);
         }
 
-        public static void AssingProtocol(ref Protocol protocol, string p)
+        public static void AssingProtocol(ref Protocol protocol, string url)
         {
-            Match m = Regex.Match(p, "^http://");
+            Match m = Regex.Match(url, "^http://");
             if (m.Success)
                 protocol = Protocol.http;
 
-            m = Regex.Match(p, "^rtmp.?://");
+            m = Regex.Match(url, "^rtmp.?://");
             if (m.Success)
                 protocol = Protocol.rtmp;
         }
@@ -45,15 +45,15 @@ namespace ValriNo
         /// Marks the link dead only when the HTTP request throws; RTMP is delegated; other
         /// protocols are reported alive with no checks.
         /// </summary>
-        internal static DetectResult ProcessNormalDetect(QualityInfo l)
+        internal static DetectResult ProcessNormalDetect(QualityInfo link)
         {
-            DetectResult res = new DetectResult();
-            res.isAlive = true;
-            res.QualityInfo = l;
+            DetectResult result = new DetectResult();
+            result.isAlive = true;
+            result.QualityInfo = link;
 
-            if (l.m_protocol == Protocol.http)
+            if (link.m_protocol == Protocol.http)
             {
-                HttpWebRequest req = HttpGen.Instance().CreateRequest(l.m_url, SerializeableCookie.Convert(l.m_cookie));
+                HttpWebRequest req = HttpGen.Instance().CreateRequest(link.m_url, SerializeableCookie.Convert(link.m_cookie));
                 // A 30-second timeout, so one slow host cannot hold up completion for long.
                 req.Timeout = 30000;
                 HttpWebResponse resp = null;
@@ -63,25 +63,25 @@ namespace ValriNo
                 }
                 catch (Exception)
                 {
-                    res.isAlive = false;
+                    result.isAlive = false;
                 }
 
-                if (res.isAlive)
+                if (result.isAlive)
                 {
                     // ContentLength is -1 when the server sends no length, and that value is
                     // stored as it stands.
-                    l.m_size = resp.ContentLength;
+                    link.m_size = resp.ContentLength;
                     resp.Close();
                 }
 
                 
             }
-            else if (l.m_protocol == Protocol.rtmp)
+            else if (link.m_protocol == Protocol.rtmp)
             {
-                ProcessRTMPDetect(l, res);
+                ProcessRTMPDetect(link, result);
             }
 
-            return res;
+            return result;
         }
 
         /// <summary>
@@ -94,11 +94,11 @@ namespace ValriNo
         /// Reads the stream until progress starts, which means the metadata has been printed, then
         /// parses that text output.
         /// </summary>
-        private static void ProcessRTMPDetect(QualityInfo l, DetectResult r)
+        private static void ProcessRTMPDetect(QualityInfo link, DetectResult r)
         {
             lock (m_lock)
             {
-                RtmpProtocolStream str = new RtmpProtocolStream(l);
+                RtmpProtocolStream str = new RtmpProtocolStream(link);
                 try
                 {
                     byte[] buffer = new byte[1024];
@@ -125,24 +125,24 @@ namespace ValriNo
                     return;
 
                 string output = str.rtmpDumpOutput;
-                l.m_video.Height = ExtractInt(output, @"height.+?(\d+)");
-                l.m_video.Width = ExtractInt(output, @"width.+?(\d+)");
+                link.m_video.Height = ExtractInt(output, @"height.+?(\d+)");
+                link.m_video.Width = ExtractInt(output, @"width.+?(\d+)");
 
                 int vCodecID = ExtractInt(output, @"videocodecid.+?(\d+)");
                 // Each numeric codec id maps to one codec; an unknown id leaves the existing codec
                 // unchanged.
                 if (vCodecID == 2)
-                    l.m_video.CodecID = CodecID.H263;
+                    link.m_video.CodecID = CodecID.H263;
                 else if (vCodecID == 4)
-                    l.m_video.CodecID = CodecID.VP6F;
+                    link.m_video.CodecID = CodecID.VP6F;
                 else if (vCodecID == 7)
-                    l.m_video.CodecID = CodecID.H264;
+                    link.m_video.CodecID = CodecID.H264;
 
                 int aCodecID = ExtractInt(output, @"audiocodecid.+?(\d+)");
                 if (aCodecID == 2)
-                    l.m_audio.CodecID = CodecID.MP3;
+                    link.m_audio.CodecID = CodecID.MP3;
                 else if (aCodecID == 10)
-                    l.m_audio.CodecID = CodecID.AAC;
+                    link.m_audio.CodecID = CodecID.AAC;
 
 
                 // These patterns need a decimal point; a whole number such as "800" does not match
@@ -155,19 +155,19 @@ namespace ValriNo
                 // 7,127,040 bytes.
                 double rate = (vDataRate + aDataRate) / 8;
                 if (rate > 0)
-                    l.m_size = (long)(rate * duration * 1024);
+                    link.m_size = (long)(rate * duration * 1024);
 
-                l.m_video.FrameRate = ExtractDouble(output, @"videoframerate.+?(\d+?\.\d+)");
-                l.m_audio.Channels = ExtractInt(output, @"audiochannels.+?(\d+)");
-                if (l.m_audio.Channels == 0)
+                link.m_video.FrameRate = ExtractDouble(output, @"videoframerate.+?(\d+?\.\d+)");
+                link.m_audio.Channels = ExtractInt(output, @"audiochannels.+?(\d+)");
+                if (link.m_audio.Channels == 0)
                 {
                     // Used only when no channel count was reported; a "stereo TRUE" line means 2
                     // channels.
                     Match m = Regex.Match(output, @"stereo\s+TRUE");
-                    l.m_audio.Channels = m.Success ? 2 : 0;
+                    link.m_audio.Channels = m.Success ? 2 : 0;
                 }
 
-                l.m_audio.SampleRate = ExtractInt(output, @"audiosamplerate.+?(\d+)");
+                link.m_audio.SampleRate = ExtractInt(output, @"audiosamplerate.+?(\d+)");
             }
         }
 
@@ -209,18 +209,18 @@ namespace ValriNo
         /// Copies the start of the stream into a temp file until the decoder can open it and report
         /// a width and a frame.
         /// </summary>
-        internal static DetectResult ProcessFFMpegDetect(QualityInfo l, PrineLinSourceLib.MediaSourceFile mSource)
+        internal static DetectResult ProcessFFMpegDetect(QualityInfo link, PrineLinSourceLib.MediaSourceFile mSource)
         {
             lock (m_lock)
             {
                 DetectResult result = new DetectResult();
-                result.QualityInfo = l;
+                result.QualityInfo = link;
                 result.isAlive = true;
                 System.IO.Stream inStream = null;
 
                 try
                 {
-                    if (l.m_siteID != SiteID.HotFile)
+                    if (link.m_siteID != SiteID.HotFile)
                         inStream = GetResponceStream(result, inStream);
                     else
                         inStream = GetResponceStreamOld(result, inStream);
@@ -242,11 +242,11 @@ namespace ValriNo
                 while (!result_open && inStream.CanRead && oStream.Position < 10 * 1024 * 1024)
                 {
                     byte[] buff = new byte[20 * 1024];
-                    int res = inStream.Read(buff, 0, buff.Length);
-                    if (res == 0)
+                    int bytesRead = inStream.Read(buff, 0, buff.Length);
+                    if (bytesRead == 0)
                         break;
-                    oStream.Write(buff, 0, res);
-                    readSize += res;
+                    oStream.Write(buff, 0, bytesRead);
+                    readSize += bytesRead;
 
                     // Opening is first tried after 128 KB, then retried after each further 20 KB
                     // chunk until it succeeds.
@@ -289,13 +289,13 @@ namespace ValriNo
             for (int i = 0; i < trackCount; i++)
             {
                 int type = 0;
-                int No = 0;
+                int trackNumber = 0;
 
-                mSource.GetTrackIndex(i, out type, out No);
+                mSource.GetTrackIndex(i, out type, out trackNumber);
                 if (type == (int)FM_TrackType.FM_TRACK_VIDEO)
-                    result.QualityInfo.m_video = new FormatCodecVideoAdapter((WelroTo.FormatCodecVideo)mSource.GetTrackCodecFormat(type, No));
+                    result.QualityInfo.m_video = new FormatCodecVideoAdapter((WelroTo.FormatCodecVideo)mSource.GetTrackCodecFormat(type, trackNumber));
                 else if (type == (int)FM_TrackType.FM_TRACK_AUDIO)
-                    result.QualityInfo.m_audio = new FormatCodecAudioAdapter((WelroTo.FormatCodecAudio)mSource.GetTrackCodecFormat(type, No));
+                    result.QualityInfo.m_audio = new FormatCodecAudioAdapter((WelroTo.FormatCodecAudio)mSource.GetTrackCodecFormat(type, trackNumber));
             }
 
             result.duration = mSource.Duration;
@@ -303,45 +303,45 @@ namespace ValriNo
 
         private static void ProcessPreview(PrineLinSourceLib.MediaSourceFile mSource, DetectResult r)
         {
-            PrineLinUtilsLib.ThumbnailSearch ts = (PrineLinUtilsLib.ThumbnailSearch)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("87E4E71E-B87E-48E3-A1D0-3BED2AD18315")));
-            ts.SetSource(mSource);
-            ts.Search();
+            PrineLinUtilsLib.ThumbnailSearch thumbnailSearch = (PrineLinUtilsLib.ThumbnailSearch)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("87E4E71E-B87E-48E3-A1D0-3BED2AD18315")));
+            thumbnailSearch.SetSource(mSource);
+            thumbnailSearch.Search();
 
-            SelriRen.TransformResize res = (SelriRen.TransformResize)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("85F0EA6F-22D4-432D-BC94-BC87C1E9B240")));
-            SelriRen.TransformRotate r1 = (SelriRen.TransformRotate)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("94638B2E-7E6A-4BE8-96D0-0C9666043E80")));
+            SelriRen.TransformResize resize = (SelriRen.TransformResize)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("85F0EA6F-22D4-432D-BC94-BC87C1E9B240")));
+            SelriRen.TransformRotate rotate = (SelriRen.TransformRotate)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("94638B2E-7E6A-4BE8-96D0-0C9666043E80")));
 
-            SelriRen.ITransformQueue tq = (SelriRen.TransformQueue)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("6B17FC28-1C8A-461A-9BD9-781F46F23C80")));
-            tq.Add((SelriRen.TransformBase)r1);
-            tq.Add((SelriRen.TransformBase)res);
+            SelriRen.ITransformQueue transformQueue = (SelriRen.TransformQueue)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("6B17FC28-1C8A-461A-9BD9-781F46F23C80")));
+            transformQueue.Add((SelriRen.TransformBase)rotate);
+            transformQueue.Add((SelriRen.TransformBase)resize);
 
             // Polls until the thumbnail search reports -1, which blocks the worker thread while it
             // waits.
-            while (ts.Progress != -1)
+            while (thumbnailSearch.Progress != -1)
                 //Do it synchronously
                 System.Threading.Thread.Sleep(100);
 
-            WelroTo.IMediaDataVideo d = ts.Read() as WelroTo.IMediaDataVideo;
-            ts.Close();
+            WelroTo.IMediaDataVideo videoData = thumbnailSearch.Read() as WelroTo.IMediaDataVideo;
+            thumbnailSearch.Close();
 
-            res.SetPadColor(0, 0, 0);
+            resize.SetPadColor(0, 0, 0);
             // Crop and pad settings are given to the resize transform before the frame is pushed
             // through it.
-            res.SetCrop(100, 0, 0, 0, 0);
-            res.PixelFormat = (int)WelroTo.AVPixelFormat.AV_PIX_FMT_BGR24;
+            resize.SetCrop(100, 0, 0, 0, 0);
+            resize.PixelFormat = (int)WelroTo.AVPixelFormat.AV_PIX_FMT_BGR24;
 
-            res.PutData(d);
-            WelroTo.IMediaDataVideo outD = res.GetData() as WelroTo.IMediaDataVideo;
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(d);
-            d = outD;
+            resize.PutData(videoData);
+            WelroTo.IMediaDataVideo resizedData = resize.GetData() as WelroTo.IMediaDataVideo;
+            System.Runtime.InteropServices.Marshal.ReleaseComObject(videoData);
+            videoData = resizedData;
 
             // Index 0 is the line size of the first plane; the Bitmap uses it as its stride.
-            int line_size = d[0];
-            byte[] data = (byte[])d.GetSafeArray();
+            int line_size = videoData[0];
+            byte[] data = (byte[])videoData.GetSafeArray();
             // The frame Bitmap reads from this unmanaged memory directly, so the preview is a copy
             // that owns its pixels, and the memory is freed after the copy.
             IntPtr safeBuffer = Marshal.AllocHGlobal(data.Length);
             Marshal.Copy(data, 0, safeBuffer, data.Length);
-            using (Bitmap frame = new Bitmap(d.Width, d.Height, line_size, System.Drawing.Imaging.PixelFormat.Format24bppRgb, safeBuffer))
+            using (Bitmap frame = new Bitmap(videoData.Width, videoData.Height, line_size, System.Drawing.Imaging.PixelFormat.Format24bppRgb, safeBuffer))
                 r.preview = new Bitmap(frame);
             Marshal.FreeHGlobal(safeBuffer);
         }

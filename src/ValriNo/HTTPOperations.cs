@@ -86,11 +86,11 @@ namespace ValriNo
         /// Follows a meta-refresh URL without redirecting and reports true only for a 302 from a
         /// non-youtube host, then requests that URL once more.
         /// </summary>
-        static bool CheckCookieUrl(String p)
+        static bool CheckCookieUrl(String pageUrl)
         {
             Boolean flag = false;
 
-            HttpWebRequest request = GlobalSettings.HttpGen.Instance().CreateRequest(p);
+            HttpWebRequest request = GlobalSettings.HttpGen.Instance().CreateRequest(pageUrl);
 
             String htmlDoc = null;
 
@@ -103,11 +103,11 @@ namespace ValriNo
             }
 
             // A missing refresh tag leaves url null, and CreateRequest is then called with null.
-            Match m_url = Regex.Match(htmlDoc, "<meta.*\"refresh\".*?url=&#39;(.*?)&#39;\"");
+            Match refreshMatch = Regex.Match(htmlDoc, "<meta.*\"refresh\".*?url=&#39;(.*?)&#39;\"");
             String url = null;
-            if (m_url.Success)
+            if (refreshMatch.Success)
             {
-                url = WebUtility.HtmlDecode(m_url.Groups[1].ToString());
+                url = WebUtility.HtmlDecode(refreshMatch.Groups[1].ToString());
             }
 
             request = GlobalSettings.HttpGen.Instance().CreateRequest(url);
@@ -171,13 +171,13 @@ namespace ValriNo
             using (HttpWebResponse response = GlobalSettings.HttpGen.Instance().GetResponse(request))
             {
                 Encoding enc = Encoding.UTF8;
-                Match m_enc = Regex.Match(response.ContentType, "charset=([a-zA-Z0-9-]+)", RegexOptions.IgnoreCase);
-                if (m_enc.Success)
+                Match charsetMatch = Regex.Match(response.ContentType, "charset=([a-zA-Z0-9-]+)", RegexOptions.IgnoreCase);
+                if (charsetMatch.Success)
                 {
-                    String str_enc = m_enc.Groups[1].ToString();
+                    String charset = charsetMatch.Groups[1].ToString();
                     // An unknown charset name makes GetEncoding throw, which propagates to the
                     // caller.
-                    enc = Encoding.GetEncoding(str_enc);
+                    enc = Encoding.GetEncoding(charset);
                 }
 
                 var rs = response.GetResponseStream();

@@ -758,13 +758,13 @@ namespace ValriNo
         }
 
         //size
-        public static double TotalBytes(String p)
+        public static double TotalBytes(String sizeString)
         {
             double totalSize = 0;
 
             // The first number in the text, with an optional decimal comma; text without one
             // gives 0.
-            Match sizeMatch = Regex.Match(p, @"(\d+(,\d+)?)");
+            Match sizeMatch = Regex.Match(sizeString, @"(\d+(,\d+)?)");
             String size = null;
             if (sizeMatch.Success)
             {
@@ -773,11 +773,11 @@ namespace ValriNo
 
             }
 
-            if (p.Contains("Mb"))
+            if (sizeString.Contains("Mb"))
             {
                 totalSize = totalSize * 1024 * 1024;
             }
-            else if (p.Contains("Kb"))
+            else if (sizeString.Contains("Kb"))
             {
                 totalSize *= 1024;
             }
