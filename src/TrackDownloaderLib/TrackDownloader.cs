@@ -28,14 +28,14 @@ namespace TrackDownloaderLib
         /// </summary>
         private uint trackID = 2;
 
-        //заполн¤емые после вызова calcNewPositions
-        List<int> newStartPos ; // первая чанка сэмпла после слияни¤
-        List<int> newFinalPos ; // последн¤¤ чанка сэмпла после слиани¤
+        //заполняемые после вызова calcNewPositions
+        List<int> newStartPos ; // первая чанка сэмпла после слияния
+        List<int> newFinalPos ; // последняя чанка сэмпла после слиания
 
-        // вспомогательна¤  переменная содержаща¤ размер аудиотрека
+        // вспомогательная  переменная содержащая размер аудиотрека
         private int totalAudioSize;
 
-        //вспомогательна¤ переменна¤ размер видеофайла
+        //вспомогательная переменная размер видеофайла
         private int fullFileSize;
 
         private AudioTableParser parser; //парсер
@@ -53,7 +53,7 @@ namespace TrackDownloaderLib
             this.trackID = trackID;
         }
 
-        // функция вычисл¤ет новые позиции дл¤ фонового скачивани¤
+        // функция вычисляет новые позиции для фонового скачивания
         private State.ErrorCode calcNewPositions()
         {
             if(chunkSizeArr == null || chunkSizeArr.Count <= 0)
@@ -163,7 +163,7 @@ namespace TrackDownloaderLib
                     return 1;
                 }
 
-                //делаем подсчет количества байт для скачивани¤
+                //делаем подсчет количества байт для скачивания
                 if(calcTotalAudioSize(ref totalAudioSize) != 0)
                 {
                     return 1;
@@ -237,7 +237,7 @@ namespace TrackDownloaderLib
 				     result = false;
 			    }
 			
-	            fullFileSize = (int)(totalAudioSize / 1024.0); // в ќбайтах		
+	            fullFileSize = (int)(totalAudioSize / 1024.0); // в Кбайтах		
             }
             catch
             {
