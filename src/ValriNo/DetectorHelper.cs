@@ -106,7 +106,7 @@ namespace ValriNo
                     {
                         // A zero-byte read before progress starts means the stream ended, so the
                         // link is treated as dead.
-                        if (str.Read(buffer, 0, 1024) == 0)
+                        if (str.Read(buffer, 0, buffer.Length) == 0)
                             throw new Exception();
 
                         System.Threading.Thread.Sleep(100);
