@@ -194,8 +194,8 @@ namespace ValriNo
             this.m_info.m_siteID = m_site.SiteID;
         }
         /// <summary>
-        /// Runs login, then parse. VIDEO_FROM_OTHER_SITE means a redirect: the redirect address is reopened, and
-        /// the original address and site are restored afterwards.
+        /// Runs login, then parse. VIDEO_FROM_OTHER_SITE means a redirect: the redirect address is
+        /// reopened, and the original address and site are restored afterwards.
         /// </summary>
         private void ProcessSite(string url)
         {
